@@ -259,8 +259,8 @@ namespace Pelleren.Web
             //条件
             if (condition != "" && condition.Trim() != "1=1")
             {
-                Cells[2, 2].PutValue(head);
-                Cells[2, 2].SetStyle(titlestyle);
+                Cells[2, intColIndex].PutValue(head);
+                Cells[2, intColIndex].SetStyle(titlestyle);
                 // The title row is merged across as many columns as the table has.
                 Cells.Merge(2, intColIndex, 1, dtExport.Columns.Count);
                 Cells[3, 2].PutValue(condition);
