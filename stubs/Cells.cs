@@ -192,11 +192,12 @@ namespace Aspose.Cells
         }
 
         /// <summary>
-        /// Column width in pixels, from its width in characters of a 7-pixel digit.
+        /// Column width in pixels: its width in characters of a 7-pixel digit, plus 5 pixels of
+        /// padding.
         /// </summary>
         public int GetColumnWidthPixel(int column)
         {
-            return (int)((256 * sheet.Column(column + 1).Width + 18) / 256 * 7);
+            return (int)(sheet.Column(column + 1).Width * 7 + 5);
         }
 
         /// <summary>
