@@ -240,13 +240,13 @@ namespace Pelleren
             else
             {
                 // ASCIIEncoding writes '?' (63) for each non-ASCII character, so such characters
-                // count as two: "ab中" gives 4.
+                // count as two: "ab中" gives 4. A real '?' counts as one.
                 ASCIIEncoding ascii = new ASCIIEncoding();
                 int tempLen = 0;
                 byte[] s = ascii.GetBytes(str);
                 for (int i = 0; i < s.Length; i++)
                 {
-                    if ((int)s[i] == 63)
+                    if ((int)s[i] == 63 && str[i] != '?')
                     {
                         tempLen += 2;
                     }
@@ -327,6 +327,7 @@ namespace Pelleren
                 y = (targetHeight - h) / 2;
 
                 g.DrawImage(sourceImage, x, y, w, h);
+                g.Dispose();
 
                 // The source is disposed on success, so the caller must not use it after this
                 // call.
@@ -614,14 +615,14 @@ namespace Pelleren
             //验证：①数字，②小写字母，③大写字母，④特殊字符 必须满足四者中三种类型
             int type = 0;
             string pattern = pwd;
-            string rex = "[*0-9]";
+            string rex = "[0-9]";
             //验证是否有数字
             if (Regex.IsMatch(pattern, rex))
             {
                 //验证成功
                 type++;
             }
-            rex = "[*a-z]";
+            rex = "[a-z]";
             //小写字母
             if (Regex.IsMatch(pattern, rex))
             {
@@ -630,7 +631,7 @@ namespace Pelleren
 
             }
 
-            rex = "[A-Z ]";
+            rex = "[A-Z]";
             //大写字母
             if (Regex.IsMatch(pattern, rex))
             {

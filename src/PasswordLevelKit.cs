@@ -83,12 +83,12 @@ namespace Pelleren
             int nSeqOrderCount = 0;
             //数字的顺序数量
             int nSeqNumberCount = 0;
-            //上次出现大写字母的位置，若为0则表示没有上次出现在大写字母
-            int nLastUpperCasePos = 0;
-            //上次出现小写字母的位置，若为0则表示没有上次出现在小写字母
-            int nLastLowerCasePos = 0;
-            //上次出现数字的位置，若为0则表示没有上次出现在数字
-            int nLastNumberCasePos = 0;
+            //上次出现大写字母的位置，若为-1则表示没有上次出现在大写字母
+            int nLastUpperCasePos = -1;
+            //上次出现小写字母的位置，若为-1则表示没有上次出现在小写字母
+            int nLastLowerCasePos = -1;
+            //上次出现数字的位置，若为-1则表示没有上次出现在数字
+            int nLastNumberCasePos = -1;
             //检测密码中的字母与数字的顺序情况
             string sAlphalbet = "";
             string sNumber = "";
@@ -98,7 +98,7 @@ namespace Pelleren
                 //判断是否为大写字母
                 if (char.IsUpper(password[n]))
                 {
-                    if (nLastUpperCasePos != 0)
+                    if (nLastUpperCasePos != -1)
                     {
                         if (nLastUpperCasePos + 1 == n)
                             nConUpperCaseCount++;
@@ -108,7 +108,7 @@ namespace Pelleren
                 }
                 else if (char.IsLower(password[n]))
                 {
-                    if (nLastLowerCasePos != 0)
+                    if (nLastLowerCasePos != -1)
                     {
                         if (nLastLowerCasePos + 1 == n)
                             nConLowerCaseCount++;
@@ -122,7 +122,7 @@ namespace Pelleren
                     {
                         nMiddleSing++;
                     }
-                    if (nLastNumberCasePos != 0)
+                    if (nLastNumberCasePos != -1)
                     {
                         if (nLastNumberCasePos + 1 == n)
                             nConNumberCount++;
@@ -155,9 +155,9 @@ namespace Pelleren
             sAlphalbet = "abcdefghijklmnopqrstuvwxyz";
             sNumber = "01234567890";
 
-            // 23 windows, abc through wxy, each matched forwards or reversed and counted once
+            // 24 windows, abc through xyz, each matched forwards or reversed and counted once
             // however often it appears.
-            for (int n = 0; n < sAlphalbet.Length - nSequenceLength; n++)
+            for (int n = 0; n <= sAlphalbet.Length - nSequenceLength; n++)
             {
                 string sSub = sAlphalbet.Substring(n, nSequenceLength);
                 char[] sCharArray = sSub.ToCharArray();
@@ -169,9 +169,9 @@ namespace Pelleren
             }
 
             //添加数据的顺序数目
-            for (int nCount = 0; nCount < sNumber.Length - nSequenceLength; nCount++)
+            for (int nCount = 0; nCount <= sNumber.Length - nSequenceLength; nCount++)
             {
-                // The digit string gives 8 windows, 012 through 789, also matched reversed.
+                // The digit string gives 9 windows, 012 through 890, also matched reversed.
                 string sSub = sNumber.Substring(nCount, nSequenceLength);
                 char[] sCharArray = sSub.ToCharArray();
                 Array.Reverse(sCharArray);
@@ -230,8 +230,8 @@ namespace Pelleren
                 nScore = 0;
             if (nScore > 100)
                 nScore = 100;
-            // For "abc": 12 for length plus 6 for lower case, minus 3 for letters only, minus 2
-            // for one consecutive pair, minus 3 for the sequence, giving 10, Very_Week.
+            // For "abc": 12 for length plus 6 for lower case, minus 3 for letters only, minus 4
+            // for two consecutive pairs, minus 3 for the sequence, giving 8, Very_Week.
             return nScore;
 
             #endregion

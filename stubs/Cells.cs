@@ -179,11 +179,12 @@ namespace Aspose.Cells
         }
 
         /// <summary>
-        /// Inserts an empty row at row; that row and those below it, with their notes, move down.
+        /// Inserts an empty, unformatted row at row; that row and those below it, with their notes,
+        /// move down.
         /// </summary>
         public void InsertRow(int row)
         {
-            sheet.Row(row + 1).InsertRowsAbove(1);
+            sheet.Row(row + 1).InsertRowsAbove(1).Clear(XLClearOptions.AllFormats);
         }
 
         public Range CreateRange(int firstRow, int firstColumn, int totalRows, int totalColumns)
@@ -226,6 +227,17 @@ namespace Aspose.Cells
         public int ColumnCount
         {
             get { return range.ColumnCount(); }
+        }
+
+        /// <summary>
+        /// Pastes the formats of source, cell by cell, onto this range; values and notes stay.
+        /// PasteType.Formats is the only kind there is.
+        /// </summary>
+        public void Copy(Range source, PasteOptions options)
+        {
+            for (int row = 1; row <= range.RowCount(); row++)
+                for (int column = 1; column <= range.ColumnCount(); column++)
+                    range.Cell(row, column).Style = source.range.Cell(row, column).Style;
         }
     }
 

@@ -128,6 +128,7 @@ namespace Pelleren.Tests
                 ws.Cell(2, 4).CreateComment().AddText("GetCondition(Missing)");
                 ws.Cell(3, 1).CreateComment().AddText("序号()");
                 ws.Cell(3, 2).CreateComment().AddText("Name");
+                ws.Cell(3, 2).Style.Font.Bold = true;
                 ws.Cell(3, 3).CreateComment().AddText("Amount");
                 ws.Cell(3, 4).CreateComment().AddText("Fixed{Range}(2-3)");
                 ws.Cell(4, 1).Value = "end";
@@ -152,6 +153,7 @@ namespace Pelleren.Tests
                 Assert.Equal(new[] { "x", "y", "z" }, Enumerable.Range(3, 3).Select(r => ws.Cell(r, 2).GetString()));
                 Assert.Equal(1.5, ws.Cell(3, 3).GetDouble());
                 Assert.Equal(XLDataType.Text, ws.Cell(3, 2).DataType);
+                Assert.True(ws.Cell(5, 2).Style.Font.Bold);
                 Assert.Equal(new[] { "", "f1", "f2" }, Enumerable.Range(3, 3).Select(r => ws.Cell(r, 4).GetString()));
                 Assert.Equal("end", ws.Cell(6, 1).GetString());
                 Assert.DoesNotContain(ws.CellsUsed(XLCellsUsedOptions.Comments), c => c.HasComment);

@@ -196,6 +196,7 @@ namespace Pelleren.Tests
             Assert.True(Common.CheckPwd("Abcdefg1"));
             Assert.True(Common.CheckPwd("abcdef1!"));
             Assert.False(Common.CheckPwd("abcdefg1"));
+            Assert.False(Common.CheckPwd("abcdefgh*"));
             Assert.False(Common.CheckPwd("Ab1!"));
         }
 

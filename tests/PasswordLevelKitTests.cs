@@ -7,7 +7,7 @@ namespace Pelleren.Tests
         [Fact]
         public void ScoreAndLevel_RiseWithStrength()
         {
-            Assert.Equal(10, PasswordLevelKit.GetPasswordScore("a b c"));
+            Assert.Equal(8, PasswordLevelKit.GetPasswordScore("a b c"));
             Assert.Equal(PasswordLevel.Very_Week, PasswordLevelKit.GetPasswordLevel("abc"));
             Assert.Equal(PasswordLevel.Week, PasswordLevelKit.GetPasswordLevel("12345678"));
             Assert.Equal(PasswordLevel.Good, PasswordLevelKit.GetPasswordLevel("Password1"));

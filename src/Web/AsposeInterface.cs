@@ -202,6 +202,7 @@ namespace Pelleren.Web
                     if (Cells[intRowIndex + 1, col + intColIndex].StringValue == "")
                     {
                         Cells.Merge(intRowIndex, col + intColIndex, 2, 1);
+                        mergecol = "";
                     }
                     else
                     {
@@ -485,7 +486,8 @@ namespace Pelleren.Web
 
         /// <summary>
         /// Expands each data note downward into rowCount rows. The first non-{Range} note inserts
-        /// rowCount-1 rows beneath it, so notes on later rows move down while iRows stays the same.
+        /// rowCount-1 rows beneath it with its row's formats, so notes on later rows move down and
+        /// iRows grows with them.
         /// </summary>
         private static void ColumnToExcel(Dictionary<string, string[,]> dics, int rowCount, Dictionary<int, string> sumRows, Aspose.Cells.Worksheet sheet, int iRows, int iCols, Dictionary<string, string> decimalCols, int iRowStart)
         {
@@ -510,9 +512,11 @@ namespace Pelleren.Web
                             {
                                 sheet.Cells.InsertRow(i + k + 1);
                                 Aspose.Cells.Range ra = sheet.Cells.CreateRange(i, 0, 1, iCols);
-                                Aspose.Cells.Range rb = sheet.Cells.CreateRange(i + k + 1, 0, i, iCols);
+                                Aspose.Cells.Range rb = sheet.Cells.CreateRange(i + k + 1, 0, 1, iCols);
                                 Aspose.Cells.PasteOptions pa = new Aspose.Cells.PasteOptions();
                                 pa.PasteType = Aspose.Cells.PasteType.Formats;
+                                rb.Copy(ra, pa);
+                                iRows++;
                             }
                             first = false;
                         }
