@@ -13,12 +13,12 @@ namespace Pelleren
         /// <summary>
         /// 根据得分返回强度等级
         /// </summary>
-        /// <param name="paswword"></param>
+        /// <param name="password"></param>
         /// <returns></returns>
-        public static PasswordLevel GetPasswordLevel(string paswword)
+        public static PasswordLevel GetPasswordLevel(string password)
         {
             // The score is clamped to 0..100, so None is never returned with this scorer.
-            int nScore = GetPasswordScore(paswword);
+            int nScore = GetPasswordScore(password);
             if (nScore >= 0 && nScore < 20)
                 return PasswordLevel.Very_Week;
             if (nScore >= 20 && nScore < 40)
@@ -66,9 +66,9 @@ namespace Pelleren
             //数字的数目
             int nNumberCount = 0;
             //符号的数目
-            int nRightSideSing = 0;
+            int nSymbolCount = 0;
             //中间的数字及符号数目
-            int nMiddleSing = 0;
+            int nMiddleSymbolCount = 0;
             //包含的字符类型数目
             int nReqCharCount = 0;
             //重复字符的数目
@@ -88,9 +88,9 @@ namespace Pelleren
             //上次出现小写字母的位置，若为-1则表示没有上次出现在小写字母
             int nLastLowerCasePos = -1;
             //上次出现数字的位置，若为-1则表示没有上次出现在数字
-            int nLastNumberCasePos = -1;
+            int nLastNumberPos = -1;
             //检测密码中的字母与数字的顺序情况
-            string sAlphalbet = "";
+            string sAlphabet = "";
             string sNumber = "";
             int nSequenceLength = 3;
             for (int n = 0; n < nLength; n++)
@@ -120,14 +120,14 @@ namespace Pelleren
                 {
                     if (n > 0 && n < nLength - 1)
                     {
-                        nMiddleSing++;
+                        nMiddleSymbolCount++;
                     }
-                    if (nLastNumberCasePos != -1)
+                    if (nLastNumberPos != -1)
                     {
-                        if (nLastNumberCasePos + 1 == n)
+                        if (nLastNumberPos + 1 == n)
                             nConNumberCount++;
                     }
-                    nLastNumberCasePos = n;
+                    nLastNumberPos = n;
                     nNumberCount++;
                 }
                 else
@@ -137,9 +137,9 @@ namespace Pelleren
                     // characters.
                     if (n > 0 && n < nLength - 1)
                     {
-                        nMiddleSing++;
+                        nMiddleSymbolCount++;
                     }
-                    nRightSideSing++;
+                    nSymbolCount++;
                 }
                 //判断是否有重复字符
                 for (int nInner = 0; nInner < nLength; nInner++)
@@ -152,14 +152,14 @@ namespace Pelleren
                 }
             }
             //添加字母和数据的字符串
-            sAlphalbet = "abcdefghijklmnopqrstuvwxyz";
+            sAlphabet = "abcdefghijklmnopqrstuvwxyz";
             sNumber = "01234567890";
 
             // 24 windows, abc through xyz, each matched forwards or reversed and counted once
             // however often it appears.
-            for (int n = 0; n <= sAlphalbet.Length - nSequenceLength; n++)
+            for (int n = 0; n <= sAlphabet.Length - nSequenceLength; n++)
             {
-                string sSub = sAlphalbet.Substring(n, nSequenceLength);
+                string sSub = sAlphabet.Substring(n, nSequenceLength);
                 char[] sCharArray = sSub.ToCharArray();
                 Array.Reverse(sCharArray);
                 if (passwordLowerCase.IndexOf(sSub) != -1 || passwordLowerCase.IndexOf(new string(sCharArray)) != -1)
@@ -194,8 +194,8 @@ namespace Pelleren
             // Weights per character: upper and lower case 2, digits 4, symbols 6, plus 2 more for
             // each middle digit or symbol.
             nScore += nNumberCount * 4;
-            nScore += nRightSideSing * 6;
-            nScore += nMiddleSing * 2;
+            nScore += nSymbolCount * 6;
+            nScore += nMiddleSymbolCount * 2;
             //结合密码总长度要求，允许密密码包含的类型数1-4
             if (nUpperCaseCount > 0)
                 nReqCharCount++;
@@ -203,7 +203,7 @@ namespace Pelleren
                 nReqCharCount++;
             if (nNumberCount > 0)
                 nReqCharCount++;
-            if (nRightSideSing > 0)
+            if (nSymbolCount > 0)
                 nReqCharCount++;
             // Eight or more characters with at least three kinds earn a bonus: three kinds add 8,
             // four add 10.
@@ -211,10 +211,10 @@ namespace Pelleren
                 nScore += (nReqCharCount + 1) * 2;
             //检测是否存在减分项
             //仅仅使用字母则扣除数字的得分
-            if ((nLowerCaseCount > 0 || nUpperCaseCount > 0) && nRightSideSing == 0 && nNumberCount == 0)
+            if ((nLowerCaseCount > 0 || nUpperCaseCount > 0) && nSymbolCount == 0 && nNumberCount == 0)
                 nScore -= nLength;
             //仅仅使用数字则扣除字母的得分
-            if (nLowerCaseCount == 0 && nUpperCaseCount == 0 && nRightSideSing == 0 && nNumberCount > 0)
+            if (nLowerCaseCount == 0 && nUpperCaseCount == 0 && nSymbolCount == 0 && nNumberCount > 0)
                 nScore -= nLength;
             //减去重复字符串的数目
             nScore -= nRepeatCharCount;
