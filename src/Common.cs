@@ -246,7 +246,7 @@ namespace Pelleren
                 byte[] s = ascii.GetBytes(str);
                 for (int i = 0; i < s.Length; i++)
                 {
-                    if ((int)s[i] == 63 && str[i] != '?')
+                    if (s[i] == 63 && str[i] != '?')
                     {
                         tempLen += 2;
                     }
@@ -283,7 +283,6 @@ namespace Pelleren
             // and centres it on white. Any failure returns null.
             try
             {
-                ImageFormat imgFormat = sourceImage.RawFormat;
                 Bitmap destImage = new Bitmap(targetWidth, targetHeight);
                 int x, y, w, h;
                 Graphics g = Graphics.FromImage(destImage);
@@ -468,13 +467,13 @@ namespace Pelleren
         /// <summary>
         /// 获取星期数
         /// </summary>
-        /// <param name="strData"></param>
+        /// <param name="date"></param>
         /// <returns></returns>
-        public static int GetWeekNum(DateTime strData)
+        public static int GetWeekNum(DateTime date)
         {
             // Monday is 1 through Sunday 7, unlike DayOfWeek where Sunday is 0. Every DayOfWeek
             // name is listed, so -1 is never returned.
-            string sWeekName = strData.DayOfWeek.ToString();
+            string sWeekName = date.DayOfWeek.ToString();
             int WeekNum = -1;
             switch (sWeekName)
             {
@@ -614,17 +613,16 @@ namespace Pelleren
             if (pwd.Length < 8) return false;
             //验证：①数字，②小写字母，③大写字母，④特殊字符 必须满足四者中三种类型
             int type = 0;
-            string pattern = pwd;
             string rex = "[0-9]";
             //验证是否有数字
-            if (Regex.IsMatch(pattern, rex))
+            if (Regex.IsMatch(pwd, rex))
             {
                 //验证成功
                 type++;
             }
             rex = "[a-z]";
             //小写字母
-            if (Regex.IsMatch(pattern, rex))
+            if (Regex.IsMatch(pwd, rex))
             {
                 //验证成功
                 type++;
@@ -633,13 +631,13 @@ namespace Pelleren
 
             rex = "[A-Z]";
             //大写字母
-            if (Regex.IsMatch(pattern, rex))
+            if (Regex.IsMatch(pwd, rex))
             {
                 type++;
             }
 
             rex = @"[\W_!@#$%^&`~()-+=]";
-            if (Regex.IsMatch(pattern, rex))
+            if (Regex.IsMatch(pwd, rex))
             {
                 //验证成功
                 type++;
