@@ -83,7 +83,7 @@ namespace Pelleren
                         Json.Append("{");
                         for (int j = 0; j < dt.Columns.Count; j++)
                         {
-                            string key = dt.Columns[j].ColumnName.ToString();
+                            string key = dt.Columns[j].ColumnName;
                             // "|" becomes "_" in keys and the column "~ID~" is renamed "id". Keys
                             // are not escaped, so column names must not hold quotes or
                             // backslashes.
@@ -291,8 +291,7 @@ namespace Pelleren
                 // table. Any other shape fails a cast and returns null.
                 DataSet ds = new DataSet();
                 JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
-                object objType = javaScriptSerializer.DeserializeObject(json);
-                Dictionary<string, object> jsonDict = (Dictionary<string, object>)objType;
+                Dictionary<string, object> jsonDict = (Dictionary<string, object>)javaScriptSerializer.DeserializeObject(json);
                 foreach (var item in jsonDict)
                 {
                     DataTable dt = new DataTable(item.Key);
