@@ -194,7 +194,7 @@ namespace Pelleren.Web
             {
                 Dictionary<int, int> cols = new Dictionary<int, int>();
                 string mergecol = "";
-                int mergecol_merge_num = 0;
+                int mergecol_start = 0;
                 for (int col = 0; col < dtExport.Columns.Count; col++)
                 {
                     // A column without a second-level caption gets an empty lower cell, so its
@@ -212,11 +212,11 @@ namespace Pelleren.Web
                         if (mergecol != Cells[intRowIndex, col + intColIndex].StringValue)
                         {
                             cols.Add(col + intColIndex, 1);
-                            mergecol_merge_num = col + intColIndex;
+                            mergecol_start = col + intColIndex;
                         }
                         else
                         {
-                            cols[mergecol_merge_num]++;
+                            cols[mergecol_start]++;
                         }
                         mergecol = Cells[intRowIndex, col + intColIndex].StringValue;
                     }
@@ -282,7 +282,7 @@ namespace Pelleren.Web
         {
             try
             {
-                DateTime dt = DateTime.Parse(s);
+                DateTime.Parse(s);
                 return true;
             }
             catch
@@ -396,21 +396,21 @@ namespace Pelleren.Web
         /// </summary>
         private static Image FillImgToCell(Aspose.Cells.Worksheet sheet, Aspose.Cells.Cells Cells, int i, int j, Image img)
         {
-            int width1 = Cells.GetColumnWidthPixel(j);
-            int height1 = Cells.GetRowHeightPixel(i);
+            int width = Cells.GetColumnWidthPixel(j);
+            int height = Cells.GetRowHeightPixel(i);
             if (Cells[i, j].IsMerged)
             {
-                width1 = 0;
-                height1 = 0;
+                width = 0;
+                height = 0;
                 for (int k = 0; k < Cells[i, j].GetMergedRange().RowCount; k++)
-                    height1 = height1 + Cells.GetRowHeightPixel(i + k);
+                    height = height + Cells.GetRowHeightPixel(i + k);
                 for (int k = 0; k < Cells[i, j].GetMergedRange().ColumnCount; k++)
-                    width1 = width1 + Cells.GetColumnWidthPixel(j + k);
+                    width = width + Cells.GetColumnWidthPixel(j + k);
             }
-            img = Common.GetImageWithSize(img, width1, height1);
-            System.IO.MemoryStream ms1 = new System.IO.MemoryStream();
-            img.Save(ms1, System.Drawing.Imaging.ImageFormat.Jpeg);
-            sheet.Pictures.Add(i, j, ms1);
+            img = Common.GetImageWithSize(img, width, height);
+            System.IO.MemoryStream ms = new System.IO.MemoryStream();
+            img.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+            sheet.Pictures.Add(i, j, ms);
             return img;
         }
 
@@ -547,8 +547,6 @@ namespace Pelleren.Web
                                     sheet.Cells[i + k, j].PutValue((m + 1).ToString());
                                     m++;
                                 }
-                                else
-                                { }
                             }
                         }
 
@@ -663,9 +661,9 @@ namespace Pelleren.Web
                         {
                             // A run of 1 row still produces a 1x1 merge.
                             sheet.Cells.Merge(j, i, (iMrowEnd - iMrowBegin + 1), 1);
-                            Aspose.Cells.Style style1 = GetCharStyle(sheet.Workbook);
-                            style1.VerticalAlignment = Aspose.Cells.TextAlignmentType.Center;
-                            sheet.Cells[j, i].SetStyle(style1);
+                            Aspose.Cells.Style style = GetCharStyle(sheet.Workbook);
+                            style.VerticalAlignment = Aspose.Cells.TextAlignmentType.Center;
+                            sheet.Cells[j, i].SetStyle(style);
                         }
                     }
                 }
@@ -692,9 +690,9 @@ namespace Pelleren.Web
                     {
                         // The sum range starts at Excel row 2 so the row-0 header is skipped.
                         sheet.Cells[iRows + 1, i].SetFormula("SUM(" + ColNum2Name(i + 1) + "2:" + ColNum2Name(i + 1) + (iRows + 1).ToString() + ")", null);
-                        Aspose.Cells.Style style1 = GetCharStyle(sheet.Workbook);
-                        style1.VerticalAlignment = Aspose.Cells.TextAlignmentType.Center;
-                        sheet.Cells[iRows + 1, i].SetStyle(style1);
+                        Aspose.Cells.Style style = GetCharStyle(sheet.Workbook);
+                        style.VerticalAlignment = Aspose.Cells.TextAlignmentType.Center;
+                        sheet.Cells[iRows + 1, i].SetStyle(style);
                         break;
                     }
                 }
